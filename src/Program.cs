@@ -44,9 +44,7 @@ namespace TrainUpdate
                     }
                     if (NowithID <= 0 || p.Id != NowithID)
                     {
-                        string str = p.MainModule.FileName;
-                        string[] strs = str.Split('\\');
-                        RunCmd("taskkill /im \"" + strs[strs.Length - 1] + "\" /f ");
+                        RunCmd("taskkill /pid " + p.Id + " /f ");
                         Thread.Sleep(200);
                         if (!p.HasExited)
                         {
@@ -105,7 +103,9 @@ namespace TrainUpdate
             //不显示程序窗口
             p.StartInfo.CreateNoWindow = true;
             p.Start();
-            return p.StandardOutput.ReadToEnd();
+            string output = p.StandardOutput.ReadToEnd();
+            p.Dispose();
+            return output;
         }
 
       

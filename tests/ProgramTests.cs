@@ -16,7 +16,7 @@ namespace TrainUpdate.Tests
         private static readonly string UpdaterPath = typeof(Security).Assembly.Location;
 
         [Fact]
-        public void StartEndsTheMainSoftwareUpdatesAndStartsItAgain()
+        public void StartEndsTheMainSoftwareAndAnotherUpdaterUpdatesAndStartsItAgain()
         {
             using (UpdateServer server = new UpdateServer(new Dictionary<string, string> { ["Data/b.dat"] = "new b" }))
             {
@@ -24,14 +24,18 @@ namespace TrainUpdate.Tests
                 JObject param = server.NewParam(mainSoftName, "Data/b.dat");
                 string mainSoftPath = param["MainSoftPath"].ToString();
                 string sleepCopy = Path.Combine(Path.GetDirectoryName(mainSoftPath), mainSoftName);
+                string otherUpdater = Path.Combine(Path.GetDirectoryName(mainSoftPath), "TrainUpdate.exe");
                 File.Copy("/bin/sleep", sleepCopy);
-                Process.Start("chmod", "+x \"" + sleepCopy + "\"").WaitForExit();
+                File.Copy("/bin/sleep", otherUpdater);
+                Process.Start("chmod", "+x \"" + sleepCopy + "\" \"" + otherUpdater + "\"").WaitForExit();
                 Process mainSoft = Process.Start(sleepCopy, "60");
+                Process other = Process.Start(otherUpdater, "60");
 
                 Process updater = Process.Start(UpdaterPath, Security.TripleDESEncrypt(param.ToString(), null));
                 Assert.True(updater.WaitForExit(60000));
                 Assert.Equal(0, updater.ExitCode);
                 Assert.True(mainSoft.WaitForExit(1000));
+                Assert.True(other.WaitForExit(1000));
                 Assert.Equal("new b", File.ReadAllText(Path.Combine(Path.GetDirectoryName(mainSoftPath), "Data", "b.dat")));
                 for (int i = 0; i < 50 && !File.Exists(mainSoftPath + ".started"); i++) Thread.Sleep(100);
                 Assert.True(File.Exists(mainSoftPath + ".started"));
