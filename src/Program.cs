@@ -31,7 +31,7 @@ namespace TrainUpdate
             Application.Run(new UpdateFrm(param));
         }
 
-        public static void KillProcess(string ProcessName, int NowithID)
+        public static void KillProcess(string ProcessName, int ExceptID)
         {
             Process[] processes = Process.GetProcessesByName(ProcessName);
             if (processes.Length > 0)
@@ -42,7 +42,7 @@ namespace TrainUpdate
                     {
                         continue;
                     }
-                    if (NowithID <= 0 || p.Id != NowithID)
+                    if (ExceptID <= 0 || p.Id != ExceptID)
                     {
                         RunCmd("taskkill /pid " + p.Id + " /f ");
                         Thread.Sleep(200);
@@ -60,15 +60,15 @@ namespace TrainUpdate
         /// 杀进程
         /// </summary>
         /// <param name="ProcessName"></param>
-        /// <param name="NowithID">不杀的进程，可以用于进程自杀ID</param>
-        public static void KillProcessID(string ProcessName, int NowithID)
+        /// <param name="ExceptID">不杀的进程，可以用于进程自杀ID</param>
+        public static void KillProcessID(string ProcessName, int ExceptID)
         {
             Process[] processes = Process.GetProcessesByName(ProcessName);
             if (processes.Length > 0)
             {
                 foreach (Process p in processes)
                 {
-                    if (NowithID <= 0 || p.Id != NowithID)
+                    if (ExceptID <= 0 || p.Id != ExceptID)
                     {
                         Thread.Sleep(200);
                         if (!p.HasExited)
