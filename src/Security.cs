@@ -117,7 +117,7 @@ namespace TrainUpdate
         }
 
         /// <summary>
-        /// 3DEL解密
+        /// 3DES解密
         /// </summary>
         /// <param name="data">解密的字符串</param>
         /// <param name="key">密钥如果为空就为客户端密钥</param>
@@ -149,9 +149,9 @@ namespace TrainUpdate
         /// <returns></returns>
         public static string GetMD5(string data, Encoding encoding)
         {
-            MD5CryptoServiceProvider jm = new MD5CryptoServiceProvider();
-            byte[] b = jm.ComputeHash(encoding.GetBytes(data));
-            jm.Clear();
+            MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+            byte[] b = md5.ComputeHash(encoding.GetBytes(data));
+            md5.Clear();
             StringBuilder sb = new StringBuilder();
             for (int offset = 0; offset < b.Length; offset++)
                 sb.Append(b[offset].ToString("x2"));
@@ -258,18 +258,18 @@ namespace TrainUpdate
         /// <returns></returns>
         public static string DecryptText(SecureString ss)
         {
-            string strA = string.Empty;
+            string result = string.Empty;
             IntPtr bstr = Marshal.SecureStringToBSTR(ss);
             try
             {
-                strA = Marshal.PtrToStringBSTR(bstr);
+                result = Marshal.PtrToStringBSTR(bstr);
             }
             catch
             {
                 // ignored
             }
 
-            return strA;
+            return result;
         }
 
         /// <summary>
