@@ -104,9 +104,8 @@ namespace TrainUpdate
             string result = string.Empty;
             byte[] toEncryptArray = Encoding.UTF8.GetBytes(data);
             TripleDESCryptoServiceProvider provider = new TripleDESCryptoServiceProvider();
-            string s = DefaultKey.Substring(0, 12);
             using (ICryptoTransform cTransform = provider.CreateEncryptor(Convert.FromBase64String(key),
-                       Convert.FromBase64String(s)))
+                       Convert.FromBase64String(DefaultKey.Substring(0, 12))))
             {
                 byte[] toBytes = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                 provider.Clear();
@@ -128,9 +127,8 @@ namespace TrainUpdate
             string result = string.Empty;
             byte[] toEncryptArray = Convert.FromBase64String(data);
             TripleDESCryptoServiceProvider provider = new TripleDESCryptoServiceProvider();
-            string s = DefaultKey.Substring(0, 12);
             using (ICryptoTransform cTransform = provider.CreateDecryptor(Convert.FromBase64String(key),
-                       Convert.FromBase64String(s)))
+                       Convert.FromBase64String(DefaultKey.Substring(0, 12))))
             {
                 byte[] toBytes = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                 provider.Clear();
